@@ -1,0 +1,6 @@
+namespace ShapeLib.Entity
+{
+    public class BaseObject
+    {
+    }
+}
