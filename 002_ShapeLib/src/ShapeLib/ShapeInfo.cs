@@ -83,10 +83,10 @@ namespace ShapeLib
             {
                 //　フィールド名を取得
                 var bytes = Read(fs, 0, fieldLength);
-                // Only the first 11 bytes of each descriptor hold the name; trailing NULs are
-                // trimmed.
+                // Only the first 11 bytes of each descriptor hold the name; trailing NULs and
+                // spaces are trimmed.
                 var name = enc.GetString(bytes, 0, 11);
-                fields.Add(name.TrimEnd('\0'));
+                fields.Add(name.TrimEnd('\0').TrimEnd());
 
                 cnt += fieldLength;
             }

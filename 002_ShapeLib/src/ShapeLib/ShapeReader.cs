@@ -162,15 +162,12 @@ namespace ShapeLib
 
             /* SHPファイルのオフセット位置に移動 */
             var point = ReadShpRecordHeader<ShpPoint>(offset);
-            // This reads a bounding box after the type, not a single X/Y pair; the point content
-            // is decoded as four doubles.
             point.Type = (ShapeTypes)ReadInt(fsshp, 0, Endian.EndianType.Little);
 
-            /* Xmin,Ymin,Xmax,Ymaxを読み込む */
-            point.Xmin = ReadDouble(fsshp, 0, Endian.EndianType.Little);
-            point.Ymin = ReadDouble(fsshp, 0, Endian.EndianType.Little);
-            point.Xmax = ReadDouble(fsshp, 0, Endian.EndianType.Little);
-            point.Ymax = ReadDouble(fsshp, 0, Endian.EndianType.Little);
+            /* X,Yを読み込む */
+            var xx_buf = ReadDouble(fsshp, 0, Endian.EndianType.Little);
+            var yy_buf = ReadDouble(fsshp, 0, Endian.EndianType.Little);
+            point.Point = new Entity.Coordinate(xx_buf, yy_buf);
 
             point.Attributes = ReadDbfFields();
 

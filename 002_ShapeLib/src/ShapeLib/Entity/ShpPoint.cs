@@ -76,6 +76,8 @@ namespace ShapeLib.Entity
         {
             Xmin = Point.X;
             Ymin = Point.Y;
+            Xmax = Point.X;
+            Ymax = Point.Y;
             // ContentsLength counts 16-bit words, e.g. 20 bytes / 2 = 10; it is copied into the
             // index record so both stay in step.
             ContentsLength = GetSize() / 2;
