@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using ShapeLib;
@@ -41,6 +42,8 @@ namespace Tests
                 writer.Write(new ShpPoint(new Coordinate(141.35, 43.06)) { Attributes = { "Sapporo", "1973000", "29.1" } });
                 writer.Write(new ShpPoint(new Coordinate(127.68, 26.21)) { Attributes = { "Naha", "317000", "5" } });
                 writer.Write(new ShpPoint(new Coordinate(140.87, 38.27)) { Attributes = { "Sendai", "1096000", "38.25" } });
+                // Terminateのあとのusingの終わりのDisposeは何もしない
+                writer.Terminate();
             }
             return path;
         }
@@ -51,10 +54,20 @@ namespace Tests
             var path = Path.Combine(dir, "polygons");
             var square = new List<Coordinate> { new Coordinate(139.7, 35.6), new Coordinate(139.7, 35.7), new Coordinate(139.8, 35.7), new Coordinate(139.7, 35.6) };
             var triangle = new List<Coordinate> { new Coordinate(135.4, 34.6), new Coordinate(135.5, 34.7), new Coordinate(135.5, 34.6), new Coordinate(135.4, 34.6) };
-            using (var writer = new ShapeWriter(path, ShapeTypes.Polygon, Setting()))
+            // 小数点が','のカルチャでも属性の数値は'.'で読み書きする
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
             {
-                writer.Write(new ShpPolygon(square) { Attributes = { "東京湾岸", "120000", "3.5" } });
-                writer.Write(new ShpPolygon(triangle) { Attributes = { "Osaka", "80000", "2" } });
+                using (var writer = new ShapeWriter(path, ShapeTypes.Polygon, Setting()))
+                {
+                    writer.Write(new ShpPolygon(square) { Attributes = { "東京湾岸", "120000", "3.5" } });
+                    writer.Write(new ShpPolygon(triangle) { Attributes = { "Osaka", "80000", "2" } });
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
 
             using (var reader = new ShapeReader(path))
@@ -98,6 +111,22 @@ namespace Tests
             Assert.Equal(134.515, info.CenterLon, 9);
             Assert.Equal(34.635, info.CenterLat, 9);
             Assert.Equal(new List<string> { "NAME", "POP", "HEIGHT" }, info.Fields);
+        }
+
+        [Fact]
+        public void SetWithLowerCaseExtensionsIsFound()
+        {
+            var path = WritePoints();
+            foreach (var ext in new[] { ".SHP", ".SHX", ".DBF", ".PRJ" })
+            {
+                File.Move(path + ext, path + ext.ToLowerInvariant());
+            }
+
+            Assert.Equal(new List<string> { "NAME", "POP", "HEIGHT" }, ShapeInfo.GetShapeInfo(path + ".shp", Encoding.GetEncoding(932)).Fields);
+            using (var reader = new ShapeReader(path))
+            {
+                Assert.Equal(new List<string> { "Sapporo", "1973000", "29.10" }, reader.Read<ShpPoint>().Attributes);
+            }
         }
 
         [Fact]

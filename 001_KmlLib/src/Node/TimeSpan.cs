@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace KmlLib.Node
@@ -41,14 +42,14 @@ namespace KmlLib.Node
             {
                 //<begin>開始時刻 </begin>
                 writer.WriteStartElement(BeginName);
-                // The value is written as preformatted text, so the writer never applies its own
-                // DateTime formatting.
-                writer.WriteValue(Begin.ToString(DateTimeFormat));
+                // The value is written as preformatted text in the invariant culture, so neither the
+                // writer nor the current calendar or time separator changes it.
+                writer.WriteValue(Begin.ToString(DateTimeFormat, CultureInfo.InvariantCulture));
                 writer.WriteEndElement();
 
                 //<end>終了時刻</end>
                 writer.WriteStartElement(EndName);
-                writer.WriteValue(End.ToString(DateTimeFormat));
+                writer.WriteValue(End.ToString(DateTimeFormat, CultureInfo.InvariantCulture));
                 writer.WriteEndElement();
             }
 
@@ -60,8 +61,8 @@ namespace KmlLib.Node
         {
             // Unlike Write, this places every element in the given namespace.
             return new XElement(CreateXName(xns, Name),
-                new XElement(CreateXName(xns, BeginName), Begin.ToString(DateTimeFormat)),
-                new XElement(CreateXName(xns, EndName), End.ToString(DateTimeFormat))
+                new XElement(CreateXName(xns, BeginName), Begin.ToString(DateTimeFormat, CultureInfo.InvariantCulture)),
+                new XElement(CreateXName(xns, EndName), End.ToString(DateTimeFormat, CultureInfo.InvariantCulture))
             );
         }
     }

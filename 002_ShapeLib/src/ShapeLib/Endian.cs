@@ -60,12 +60,12 @@ namespace ShapeLib
         }
 
         /// <summary>
-        /// srcOffset is ignored; only the first converted byte is copied. With Big order on a
-        /// little-endian machine that byte is the high byte of the widened short, which is zero.
+        /// srcOffset is ignored; a single byte has no byte order, so the value itself is copied
+        /// whatever the order.
         /// </summary>
         public static void BlockCopy(byte value, EndianType en, int srcOffset, byte[] dest, ref int destOffset)
         {
-            BlockCopyByte(Convert(value, en), 0, dest, ref destOffset);
+            BlockCopyByte(new byte[] { value }, 0, dest, ref destOffset);
         }
 
         /// <summary>

@@ -57,10 +57,14 @@ namespace ShapeLib
         private static string GetDbfPath(string shpPath)
         {
             var dir = Path.GetDirectoryName(shpPath);
-            // The extension is forced to upper-case ".DBF", so on a case-sensitive file system a
-            // lower-case ".dbf" is not found.
+            // The upper-case ".DBF" is taken first, else a lower-case ".dbf" on a case-sensitive
+            // file system.
             var fileName = Path.GetFileNameWithoutExtension(shpPath) + ".DBF";
             var dbfPath = Path.Combine(dir, fileName);
+            if (!File.Exists(dbfPath) && File.Exists(Path.ChangeExtension(dbfPath, ".dbf")))
+            {
+                dbfPath = Path.ChangeExtension(dbfPath, ".dbf");
+            }
             return dbfPath;
         }
 

@@ -61,17 +61,27 @@ namespace ShapeLib
         public ShapeReader(string path)
         {
             this.filePath = path;
-            // Open must run before Init, since Init seeks within all four streams.
-            Open(path);
-            Init();
+            // Open must run before Init, since Init seeks within all four streams. On a failure the
+            // streams already open are closed, as no instance is returned to dispose.
+            try
+            {
+                Open(path);
+                Init();
+            }
+            catch
+            {
+                Close();
+                throw;
+            }
         }
         /// <summary>
         /// ストリームオープン
         /// </summary>
         public void Open(string path)
         {
-            // The path is passed without an extension and upper-case extensions are appended; all
-            // four files must exist or ShapeException is thrown.
+            // The path is passed without an extension and upper-case extensions are appended, or
+            // lower-case ones where only those exist; all four files must exist or ShapeException
+            // is thrown.
             fsshp = OpenFile(path + ".SHP");
             fsshx = OpenFile(path + ".SHX");
             fsdbf = OpenFile(path + ".DBF");
@@ -82,6 +92,11 @@ namespace ShapeLib
         /// </summary>
         private FileStream OpenFile(string filePath)
         {
+            var lowerPath = System.IO.Path.ChangeExtension(filePath, System.IO.Path.GetExtension(filePath).ToLowerInvariant());
+            if (!System.IO.File.Exists(filePath) && System.IO.File.Exists(lowerPath))
+            {
+                filePath = lowerPath;
+            }
             if (!System.IO.File.Exists(filePath))
             {
                 var fileName = System.IO.Path.GetFileName(filePath);
@@ -98,10 +113,10 @@ namespace ShapeLib
         public void Close()
         {
             // Each stream is closed in turn; an exception from one stops the remaining closes.
-            fsshp.Close();
-            fsshx.Close();
-            fsdbf.Close();
-            fsprj.Close();
+            fsshp?.Close();
+            fsshx?.Close();
+            fsdbf?.Close();
+            fsprj?.Close();
         }
         /// <summary>
         /// 初期化

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using ShapeLib.Entity;
@@ -75,9 +76,18 @@ namespace ShapeLib
         {
             this.filePath = path;
             this.shpType = type;
-            // Streams must be open before Init seeks past the header areas.
-            this.Open(path);
-            this.Init(setting, type);
+            // Streams must be open before Init seeks past the header areas. On a failure the
+            // streams already open are closed, as no instance is returned to dispose.
+            try
+            {
+                this.Open(path);
+                this.Init(setting, type);
+            }
+            catch
+            {
+                this.Close();
+                throw;
+            }
 
         }
         /// <summary>
@@ -106,11 +116,11 @@ namespace ShapeLib
         /// </summary>
         public void Close()
         {
-            fsshp.Close();
-            fsshx.Close();
-            fsdbf.Close();
-            fsprj.Close();
-            swcpg.Close();
+            fsshp?.Close();
+            fsshx?.Close();
+            fsdbf?.Close();
+            fsprj?.Close();
+            swcpg?.Close();
         }
         /// <summary>
         /// 終了処理
@@ -118,9 +128,17 @@ namespace ShapeLib
         public void Terminate()
         {
             // Headers are written last because the file lengths, the bounding box and the record
-            // count are known only after all records are written.
-            WriteHeader();
-            Close();
+            // count are known only after all records are written. The streams are closed even when
+            // WriteHeader throws, and a later Dispose does not terminate again.
+            disposedValue = true;
+            try
+            {
+                WriteHeader();
+            }
+            finally
+            {
+                Close();
+            }
         }
         /// <summary>
         /// ポリゴンの書き込み
@@ -409,13 +427,13 @@ namespace ShapeLib
             {
                 if (0 < header.DecimalLength)
                 {
-                    // Formats the value with exactly DecimalLength digits in the current culture.
-                    // Parse throws on text that is not numeric.
-                    return double.Parse(value).ToString("F" + header.DecimalLength);
+                    // Formats the value with exactly DecimalLength digits in the invariant culture,
+                    // as DBF numbers use '.'. Parse throws on text that is not numeric.
+                    return double.Parse(value, CultureInfo.InvariantCulture).ToString("F" + header.DecimalLength, CultureInfo.InvariantCulture);
                 }
                 else
                 {
-                    return long.Parse(value).ToString();
+                    return long.Parse(value, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
                 }
             }
 
