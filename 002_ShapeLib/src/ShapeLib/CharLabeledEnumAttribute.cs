@@ -20,8 +20,7 @@ namespace ShapeLib
             var type = value.GetType();
             var name = Enum.GetName(type, value);
             var ary = (CharLabeledEnumAttribute[])type.GetField(name).GetCustomAttributes(typeof(CharLabeledEnumAttribute), false);
-            var label = ary[0].label;
-            return label;
+            return ary[0].label;
         }
     }
 }

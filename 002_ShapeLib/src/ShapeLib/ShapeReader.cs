@@ -173,7 +173,7 @@ namespace ShapeLib
         {
             //shxファイルからオフセットとコンテンツの長さを取得
             var offset = ReadShxOffset() * 2;
-            var contentLen = ReadShxContentLength();
+            ReadShxContentLength();
 
             /* SHPファイルのオフセット位置に移動 */
             var point = ReadShpRecordHeader<ShpPoint>(offset);
@@ -192,7 +192,7 @@ namespace ShapeLib
         {
             //shxファイルからオフセットとコンテンツの長さを取得
             var offset = ReadShxOffset() * 2;
-            var contentLen = ReadShxContentLength();
+            ReadShxContentLength();
 
             /* SHPファイルのオフセット位置に移動 */
             var polygon = ReadShpRecordHeader<ShpPolygon>(offset);
@@ -258,9 +258,8 @@ namespace ShapeLib
             //ポインタを図形タイプに移動
             fsshp.Seek(32, SeekOrigin.Begin);
             //4バイトをInt32型に変換
-            var ret = ReadInt(fsshp, 0, Endian.EndianType.Little);
             // Values outside the enum are cast through unchanged rather than rejected.
-            return (ShapeTypes)Enum.ToObject(typeof(ShapeTypes), ret);
+            return (ShapeTypes)ReadInt(fsshp, 0, Endian.EndianType.Little);
         }
         /// <summary>
         /// shpレコードヘッダー読み込み
@@ -399,7 +398,7 @@ namespace ShapeLib
             var ret = new List<string>();
 
             //1バイト削除マークのスキップ
-            var delFlg = Read(fsdbf, 0, 1);
+            Read(fsdbf, 0, 1);
             foreach (var dhed in DbfHead.FieldHed)
             {
                 var len = dhed.FieldLength;

@@ -67,8 +67,7 @@ namespace ShapeLib.Entity
         public DbfHeader(DbfSetting setting)
         {
             // Stored as years since 1900, so 2024 gives 124.
-            int wk = ((short)setting.LastUpdate.Year - 1900) % 255; //ﾊﾞｲﾄで0～255に入ればよい
-            Year = (byte)wk;
+            Year = (byte)((setting.LastUpdate.Year - 1900) % 255); //ﾊﾞｲﾄで0～255に入ればよい
             Month = (byte)setting.LastUpdate.Month;
             Date = (byte)setting.LastUpdate.Day;
             // Must match ShapeWriter.GetDbfHeaderSize, since records are written at that offset.
