@@ -180,9 +180,9 @@ namespace ShapeLib
             point.Type = (ShapeTypes)ReadInt(fsshp, 0, Endian.EndianType.Little);
 
             /* X,Yを読み込む */
-            var xx_buf = ReadDouble(fsshp, 0, Endian.EndianType.Little);
-            var yy_buf = ReadDouble(fsshp, 0, Endian.EndianType.Little);
-            point.Point = new Entity.Coordinate(xx_buf, yy_buf);
+            var x = ReadDouble(fsshp, 0, Endian.EndianType.Little);
+            var y = ReadDouble(fsshp, 0, Endian.EndianType.Little);
+            point.Point = new Entity.Coordinate(x, y);
 
             point.Attributes = ReadDbfFields();
 
@@ -218,9 +218,9 @@ namespace ShapeLib
             polygon.Points = new List<Entity.Coordinate>();
             for (int cnt = 0; cnt < polygon.NumPoints; cnt++)
             {
-                var xx_buf = ReadDouble(fsshp, 0, Endian.EndianType.Little);
-                var yy_buf = ReadDouble(fsshp, 0, Endian.EndianType.Little);
-                var c = new Entity.Coordinate(xx_buf, yy_buf);
+                var x = ReadDouble(fsshp, 0, Endian.EndianType.Little);
+                var y = ReadDouble(fsshp, 0, Endian.EndianType.Little);
+                var c = new Entity.Coordinate(x, y);
                 polygon.Points.Add(c);
             }
 
@@ -326,14 +326,14 @@ namespace ShapeLib
                 // 17 the decimal count.
                 var nameStr = DbfEnc.GetString(bytes, 0, 11);
                 var typeStr = DbfEnc.GetString(bytes, 11, 1);
-                var setting = new DbfFieldHed()
+                var fieldHed = new DbfFieldHed()
                 {
                     FieldName = nameStr.TrimEnd('\0').TrimEnd(),
                     FieldType = ToAttributeType(typeStr),
                     FieldLength = bytes[16],
                     DecimalLength = bytes[17]
                 };
-                fields.Add(setting);
+                fields.Add(fieldHed);
 
                 cnt += fieldLength;
             }

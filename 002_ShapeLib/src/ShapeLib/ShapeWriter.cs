@@ -411,9 +411,9 @@ namespace ShapeLib
         }
         private byte[] ToAttributeBytes(string value, DbfFieldHed header, Encoding enc)
         {
-            var atrbute = ToAttribute(value, header);
+            var attribute = ToAttribute(value, header);
 
-            return enc.GetBytes(atrbute);
+            return enc.GetBytes(attribute);
         }
         private string ToAttribute(string value, DbfFieldHed header)
         {
